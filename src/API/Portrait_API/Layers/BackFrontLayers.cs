@@ -1,0 +1,13 @@
+using PortraitAPI.ScriptableObjects;
+using PortraitAPI.Types;
+using System;
+using UnityEngine;
+
+namespace PortraitAPI.Layers
+{
+    [Serializable]
+    public class BackFrontLayers : SimpleLayer
+    {
+        public Sprite Back;
+    }
+}

@@ -1,0 +1,12 @@
+using PortraitAPI.Attributes;
+using PortraitAPI.DynamicParams;
+using Sirenix.OdinInspector;
+using UnityEngine;
+
+namespace PortraitAPI.Layers
+{
+    public class FaceLayer : BackFrontLayers
+    {
+        public bool IsThinNeck = true;
+    }
+}

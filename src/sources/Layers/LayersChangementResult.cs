@@ -1,0 +1,12 @@
+namespace PortraitAPI.Layers
+{
+    public class LayersChangementResult
+    {
+        public LayersChangementResult(SimpleLayer layer)
+        {
+            Layer = layer;
+        }
+
+        public SimpleLayer Layer;
+    }
+}
