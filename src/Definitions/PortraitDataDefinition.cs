@@ -1,4 +1,4 @@
-using Commons;
+using static PortraitAPI.Commons;
 using PortraitAPI.Misc;
 using System;
 using System.Collections.Generic;

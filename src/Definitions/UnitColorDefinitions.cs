@@ -1,4 +1,4 @@
-using Commons;
+using static PortraitAPI.Commons;
 using System.Collections.Generic;
 using System.Xml.Linq;
 using TheLastStand.Framework.Serialization;

@@ -5,13 +5,13 @@ using System.Collections.Generic;
 using UnityEngine;
 using TheLastStand.Framework.Database;
 using TPLib;
-using Commons;
+using static PortraitAPI.Commons;
 using PortraitAPI.Colors;
 using System.Xml.Linq;
 
 namespace PortraitAPI.Database
 {
-    internal class PortraitAPIDatabase : Database<PortraitAPIDatabase>
+    internal class PortraitAPIDatabase : TheLastStand.Framework.Database.Database<PortraitAPIDatabase>
     {
         [SerializeField] private TextAsset manLayersDefinitionsFile = null;
         [SerializeField] private TextAsset womanLayersDefinitionsFile = null;

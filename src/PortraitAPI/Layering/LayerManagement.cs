@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Commons;
+using static PortraitAPI.Commons;
 using PortraitAPI.Database;
 using UnityEngine;
 
@@ -353,7 +353,7 @@ namespace PortraitAPI.Layers
                     }
                     return null;
                 case E_LayerKind.EarsFront:
-                    if (hairConstraintsOnEars == E_HairConstraintsOnEars.ForceEarsToBack ||
+                    if (hairConstraintsOnEars == E_HairConstraintsOnEars.EarsOnBack ||
                         hairConstraintsOnEars == E_HairConstraintsOnEars.NoEars)
                         return null;
 

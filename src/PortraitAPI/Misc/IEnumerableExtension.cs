@@ -1,5 +1,5 @@
-using CodeGenerator;
-using Commons;
+using static PortraitAPI.Misc.CodeGenerator;
+using static PortraitAPI.Commons;
 using System;
 using System.Collections.Generic;
 using System.Linq;

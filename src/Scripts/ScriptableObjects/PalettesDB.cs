@@ -1,8 +1,6 @@
 using PortraitAPI.Colors;
 using PortraitAPI.Definition;
-using PortraitAPI.DynamicParams;
 using PortraitAPI.Layers;
-using PortraitAPI.Save;
 using Sirenix.OdinInspector;
 using System;
 using System.Collections.Generic;
@@ -10,7 +8,6 @@ using System.Linq;
 using System.Xml.Linq;
 using UnityEngine;
 using static PortraitAPI.Commons;
-using Sirenix.Serialization;
 
 namespace PortraitAPI.ScriptableObjects
 {

@@ -1,5 +1,4 @@
 using PortraitAPI.ScriptableObjects;
-using PortraitAPI.Types;
 using System;
 using UnityEngine;
 

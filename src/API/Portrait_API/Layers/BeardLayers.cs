@@ -1,5 +1,4 @@
 using PortraitAPI.Colors;
-using PortraitAPI.DynamicParams;
 using PortraitAPI.ScriptableObjects;
 using System;
 using System.Collections.Generic;

@@ -1,5 +1,3 @@
-using PortraitAPI.Attributes;
-using PortraitAPI.DynamicParams;
 using Sirenix.OdinInspector;
 using UnityEngine;
 

@@ -1,4 +1,4 @@
-using Commons;
+using static PortraitAPI.Commons;
 using PortraitAPI.Database;
 using System.Collections.Generic;
 using System;

@@ -1,5 +1,5 @@
 using UnityEngine;
-using CodeGenerator;
+using static PortraitAPI.Misc.CodeGenerator;
 
 namespace PortraitAPI.Misc
 {
