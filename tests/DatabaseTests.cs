@@ -21,10 +21,13 @@ namespace PortraitAPI.Tests
 
         internal static string Hex(Color color) => ColorUtility.ToHtmlStringRGBA(color);
 
-        internal static string CaptureErrors(Action action)
+        // What Debug writes while the action runs
+        internal static string CaptureLog(Action action)
         {
+            TextWriter output = Console.Out;
             TextWriter error = Console.Error;
             var writer = new StringWriter();
+            Console.SetOut(writer);
             Console.SetError(writer);
             try
             {
@@ -32,6 +35,7 @@ namespace PortraitAPI.Tests
             }
             finally
             {
+                Console.SetOut(output);
                 Console.SetError(error);
             }
             return writer.ToString();
@@ -108,7 +112,7 @@ namespace PortraitAPI.Tests
         public void ReadingReportsAnUnknownLayerTypeOrWeightAndGoesOn()
         {
             LayerValuesDefinition definition = null;
-            string errors = CaptureErrors(() => definition = new LayerValuesDefinition(XElement.Parse(
+            string errors = CaptureLog(() => definition = new LayerValuesDefinition(XElement.Parse(
                 "<LayerValuesDefinition LayerType=\"Wings\"><LayerItem Id=\"A\" Weight=\"heavy\"><Front /></LayerItem><LayerItem Id=\"B\"><Front /></LayerItem></LayerValuesDefinition>")));
 
             Assert.Contains("LayerType isn't a valid E_LayerType", errors);

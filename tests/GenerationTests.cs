@@ -146,7 +146,7 @@ namespace PortraitAPI.Tests
             gradientSteps.Clear();
             try
             {
-                string errors = CaptureErrors(() => background = BackgroundCreater.WriteTexture(renderers));
+                string errors = CaptureLog(() => background = BackgroundCreater.WriteTexture(renderers));
                 Assert.Null(background);
                 Assert.Contains("didn't give a value to GradientSteps", errors);
             }

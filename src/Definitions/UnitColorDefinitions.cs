@@ -4,6 +4,7 @@ using System.Xml.Linq;
 using TheLastStand.Framework.Serialization;
 using PortraitAPI.Colors;
 using PortraitAPI.ScriptableObjects;
+using UnityEngine;
 
 namespace PortraitAPI.Definition
 {
@@ -34,7 +35,19 @@ namespace PortraitAPI.Definition
 
         public void Serialize(PalettesDB palettesDB, E_ColorTypes colorType)
         {
+            string rootName = "Unit" + colorType.ToString() + "ColorDefinitions";
+            XElement xRoot = new XElement(rootName);
 
+            foreach (ColorSwapPalette colorSwapPalette in palettesDB.ColorSwapPalettes)
+            {
+                XElement xColorSwapPalette = new XElement("ColorSwapPalette", new XAttribute("Id", colorSwapPalette.Id));
+                foreach (ColorSwap colorSwap in colorSwapPalette.ColorSwaps)
+                    xColorSwapPalette.Add(new XElement("ColorSwap", new XAttribute("Index", colorSwap.Index), new XAttribute("Color", "#" + ColorUtility.ToHtmlStringRGBA(colorSwap.OutputColor))));
+
+                xRoot.Add(xColorSwapPalette);
+            }
+
+            new XDocument(xRoot).Save(rootName + ".xml");
         }
 
         internal List<ColorSwapPalette> ToColorSwapList()
