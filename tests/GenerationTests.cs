@@ -117,6 +117,14 @@ namespace PortraitAPI.Tests
             Assert.Equal((true, false), (earsBack[E_LayerKind.EarsBack] != null, earsBack[E_LayerKind.EarsFront] != null));
             Assert.Equal((false, true), (earsFront[E_LayerKind.EarsBack] != null, earsFront[E_LayerKind.EarsFront] != null));
             Assert.Equal((false, false), (noEars[E_LayerKind.EarsBack] != null, noEars[E_LayerKind.EarsFront] != null));
+            foreach (int hair in new[] { 0, 1 })
+            {
+                Dictionary<E_LayerType, SimpleLayer> withoutEars = Layers(0, hair);
+                withoutEars.Remove(E_LayerType.Ears);
+                Dictionary<E_LayerKind, Texture2D> textures = LayerManagement.GetTexturesByLayerKind(withoutEars);
+                Assert.Equal((false, false), (textures[E_LayerKind.EarsBack] != null, textures[E_LayerKind.EarsFront] != null));
+                Assert.Equal(Skin, Hex(LayerManagement.CreateOneTextureFromMultipleTextures(withoutEars)[4, 9]));
+            }
 
             ClotheLayer clothes = (ClotheLayer)Layers(0, 0)[E_LayerType.Clothes];
             Assert.Same(clothes.Front.texture, earsBack[E_LayerKind.ClotheFront]);

@@ -263,6 +263,8 @@ namespace PortraitAPI.Layers
                         return null;
 
                     var earsLayerBack = (SimpleLayer)layers.FirstOrDefault(x => x.Key == E_LayerType.Ears).Value;
+                    if (earsLayerBack == null || earsLayerBack.Front == null)
+                        return null;
                     return earsLayerBack.Front.texture;
 
                 case E_LayerKind.Detail:
@@ -358,6 +360,8 @@ namespace PortraitAPI.Layers
                         return null;
 
                     var earsLayerFront = (SimpleLayer)layers.FirstOrDefault(x => x.Key == E_LayerType.Ears).Value;
+                    if (earsLayerFront == null || earsLayerFront.Front == null)
+                        return null;
                     return earsLayerFront.Front.texture;
             }
 
