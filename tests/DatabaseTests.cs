@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Xml.Linq;
@@ -87,6 +88,20 @@ namespace PortraitAPI.Tests
             Texture2D texture = PortraitAPIManager.CreateEmptyTexture();
             Assert.Equal((16, 16, TextureFormat.RGBA32, FilterMode.Point, TextureWrapMode.Clamp), (texture.width, texture.height, texture.format, texture.filterMode, texture.wrapMode));
             Assert.Equal(28, PortraitAPIManager.GetTexturesData().PixelPerUnit);
+
+            // Where the system's decimal separator is a comma, the data's dotted values still read the same
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                var definition = new PortraitDataDefinition(XDocument.Load(Path.Combine(AppContext.BaseDirectory, "Resources/Definitions/PortraitDataDefinition.xml")).Root);
+                Assert.Equal(0.5f, definition.GradientSteps[1].Lerp);
+                Assert.Equal((0.5f, 0f), (definition.TexturesData.PivotPoint.x, definition.TexturesData.PivotPoint.y));
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
 
         [Fact]

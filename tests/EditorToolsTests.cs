@@ -58,6 +58,14 @@ namespace PortraitAPI.Tests
             Assert.Equal(Enum.GetValues<E_LayerType>().Where(layerType => layerType != E_LayerType.Beard), layersDB.Layers.Keys);
             HairLayer hair = Assert.IsType<HairLayer>(layersDB.Layers[E_LayerType.Hair].Single());
             Assert.Equal(("WomanHair", "1", "Hair"), (hair.Id, hair.FaceId, hair.Front.name));
+
+            // A clothe item without its thin-neck back and a hair item without its face id are read all the same
+            layersDB.FillByXML(new TextAsset("<LayersDefinitions><LayerValuesDefinition LayerType=\"Clothes\"><LayerItem Id=\"C\"><Front /><Back>Clothes</Back><FrontThinNeck>ClothesThin</FrontThinNeck></LayerItem></LayerValuesDefinition>"
+                + "<LayerValuesDefinition LayerType=\"Hair\"><LayerItem Id=\"H\"><Front /><Back /><HairConstraintsOnEars Value=\"NoEars\" /></LayerItem></LayerValuesDefinition></LayersDefinitions>"));
+            ClotheLayer clothes = Assert.IsType<ClotheLayer>(layersDB.Layers[E_LayerType.Clothes].Single());
+            Assert.Equal(("ClothesThin", null), (clothes.FrontThinNeck.name, clothes.BackThinNeck));
+            hair = Assert.IsType<HairLayer>(layersDB.Layers[E_LayerType.Hair].Single());
+            Assert.Equal((E_HairConstraintsOnEars.NoEars, null), (hair.HairConstraintsOnEars, hair.FaceId));
         }
 
         [Fact]

@@ -66,7 +66,7 @@ namespace PortraitAPI.Definition
                         SetBack(hairLayer, xBack);
 
                         hairLayer.HairConstraintsOnEars = e_HairConstraintsOnEars;
-                        hairLayer.FaceId = xFaceId.Value;
+                        hairLayer.FaceId = xFaceId?.Value;
                         SetRaceRestrictions(xLayerItemElement, hairLayer);
                         SetDLCId(xDLCId, hairLayer);
                         Layers.Add(hairLayer);
@@ -110,7 +110,8 @@ namespace PortraitAPI.Definition
                         SetFront(clotheLayer, xfront);
                         SetBack(clotheLayer, xBack);
                         SetFrontThinNeck(clotheLayer, xFrontThinNeck);
-                        SetBackThinNeck(clotheLayer, xBackThinNeck);
+                        if (xBackThinNeck is not null)
+                            SetBackThinNeck(clotheLayer, xBackThinNeck);
                         SetRaceRestrictions(xLayerItemElement, clotheLayer);
                         SetDLCId(xDLCId, clotheLayer);
                         Layers.Add(clotheLayer);

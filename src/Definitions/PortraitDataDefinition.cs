@@ -2,6 +2,7 @@ using static PortraitAPI.Commons;
 using PortraitAPI.Misc;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml.Linq;
 using TheLastStand.Framework.Serialization;
 using UnityEngine;
@@ -38,7 +39,7 @@ namespace PortraitAPI.Definition
                 if (!int.TryParse(xRepetition.Value, out int repetition))
                     Debug.Log("Error ! Repetition isn't valid ! It should be an int !");
 
-                if (!float.TryParse(xLerp.Value, out float lerp))
+                if (!float.TryParse(xLerp.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out float lerp))
                     Debug.Log("Error ! Lerp isn't valid ! It should be a float !");
 
                 if (!ColorUtility.TryParseHtmlString(xColor.Value, out Color color))
@@ -103,10 +104,10 @@ namespace PortraitAPI.Definition
             if (!int.TryParse(xPixelPerUnit.Value, out int pixelPerUnit))
                 Debug.Log("Error ! PixelPerUnit should be an int !");
 
-            if (!float.TryParse(xPivotPointX.Value, out float pivotPointX))
+            if (!float.TryParse(xPivotPointX.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out float pivotPointX))
                 Debug.Log("Error ! PivotPoint's attribute X should be a float !");
 
-            if (!float.TryParse(xPivotPointY.Value, out float pivotPointY))
+            if (!float.TryParse(xPivotPointY.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out float pivotPointY))
                 Debug.Log("Error ! PivotPoint's attribute Y should be a float !");
 
             TexturesData = new TexturesData(width, height, textureFormat, mipChain, linear, filterMode, textureWrapMode, pixelPerUnit, new Vector2(pivotPointX, pivotPointY));
