@@ -324,14 +324,11 @@ namespace PortraitAPI
 			int layerIndexToUse = availableLayers.RandomWeightedIndex(Random);
 			SimpleLayer layerToUse = layerIndexToUse == -1 ? null : availableLayers[layerIndexToUse];
 
-			var res = new IndexAndLayer
+			return new IndexAndLayer
 			{
 				Index = layerToUse != null ? layerToUse.LayerGlobalIndex : -1,
 				Layer = layerToUse
 			};
-
-
-			return res;
 		}
 
 		/// <summary>

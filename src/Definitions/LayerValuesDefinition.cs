@@ -24,7 +24,7 @@ namespace PortraitAPI.Definition
             XElement xelement = xContainer as XElement;
 
 
-            if (!Enum.TryParse<E_LayerType>(((xContainer as XElement)).Attribute("LayerType").Value, out E_LayerType layerType))
+            if (!Enum.TryParse<E_LayerType>(xelement.Attribute("LayerType").Value, out E_LayerType layerType))
                 Debug.LogError("The value of LayerType isn't a valid E_LayerType");
 
             LayerType = layerType;

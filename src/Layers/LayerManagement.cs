@@ -262,13 +262,13 @@ namespace PortraitAPI.Layers
                         hairConstraintsOnEars == E_HairConstraintsOnEars.NoEars)
                         return null;
 
-                    var earsLayerBack = (SimpleLayer)layers.FirstOrDefault(x => x.Key == E_LayerType.Ears).Value;
+                    var earsLayerBack = layers.FirstOrDefault(x => x.Key == E_LayerType.Ears).Value;
                     if (earsLayerBack == null || earsLayerBack.Front == null)
                         return null;
                     return earsLayerBack.Front.texture;
 
                 case E_LayerKind.Detail:
-                    var detailsLayer = (SimpleLayer)layers.FirstOrDefault(x => x.Key == E_LayerType.Details).Value;
+                    var detailsLayer = layers.FirstOrDefault(x => x.Key == E_LayerType.Details).Value;
 
                     if (detailsLayer == null)
                         return null;
@@ -280,7 +280,7 @@ namespace PortraitAPI.Layers
                     return null;
 
                 case E_LayerKind.Mouth:
-                    var mouthLayer = (SimpleLayer)layers.FirstOrDefault(x => x.Key == E_LayerType.Mouth).Value;
+                    var mouthLayer = layers.FirstOrDefault(x => x.Key == E_LayerType.Mouth).Value;
 
                     if (mouthLayer == null)
                         return null;
@@ -295,7 +295,7 @@ namespace PortraitAPI.Layers
                     if (!layers.ContainsKey(E_LayerType.Beard))
                         return null;
 
-                    var beardLayer = (SimpleLayer)layers.FirstOrDefault(x => x.Key == E_LayerType.Beard).Value;
+                    var beardLayer = layers.FirstOrDefault(x => x.Key == E_LayerType.Beard).Value;
 
                     if (beardLayer == null)
                         return null;
@@ -307,7 +307,7 @@ namespace PortraitAPI.Layers
                     return null;
 
                 case E_LayerKind.Eyes:
-                    var eyesLayer = (SimpleLayer)layers.FirstOrDefault(x => x.Key == E_LayerType.Eyes).Value;
+                    var eyesLayer = layers.FirstOrDefault(x => x.Key == E_LayerType.Eyes).Value;
 
                     if (eyesLayer == null)
                         return null;
@@ -319,7 +319,7 @@ namespace PortraitAPI.Layers
                     return null;
 
                 case E_LayerKind.Nose:
-                    var noseLayer = (SimpleLayer)layers.FirstOrDefault(x => x.Key == E_LayerType.Nose).Value;
+                    var noseLayer = layers.FirstOrDefault(x => x.Key == E_LayerType.Nose).Value;
 
                     if (noseLayer == null)
                         return null;
@@ -331,7 +331,7 @@ namespace PortraitAPI.Layers
                     return null;
 
                 case E_LayerKind.EyeBrows:
-                    var eyeBrows = (SimpleLayer)layers.FirstOrDefault(x => x.Key == E_LayerType.EyeBrows).Value;
+                    var eyeBrows = layers.FirstOrDefault(x => x.Key == E_LayerType.EyeBrows).Value;
 
                     if (eyeBrows == null)
                         return null;
@@ -359,7 +359,7 @@ namespace PortraitAPI.Layers
                         hairConstraintsOnEars == E_HairConstraintsOnEars.NoEars)
                         return null;
 
-                    var earsLayerFront = (SimpleLayer)layers.FirstOrDefault(x => x.Key == E_LayerType.Ears).Value;
+                    var earsLayerFront = layers.FirstOrDefault(x => x.Key == E_LayerType.Ears).Value;
                     if (earsLayerFront == null || earsLayerFront.Front == null)
                         return null;
                     return earsLayerFront.Front.texture;

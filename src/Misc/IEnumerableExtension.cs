@@ -11,14 +11,14 @@ namespace PortraitAPI.Misc
     {
         public static T Random<T>(this IEnumerable<T> list, System.Random random) where T : class
         {
-            if (Enumerable.Count(list) == 0) return null;            
-            return Enumerable.ElementAt(list, random.Next(Enumerable.Count(list)));
+            if (list.Count() == 0) return null;            
+            return list.ElementAt(random.Next(list.Count()));
         }
 
         public static int RandomIndex<T>(this IEnumerable<T> list, System.Random random) where T : class
         {
-            if (Enumerable.Count(list) == 0) return -1;
-            return random.Next(Enumerable.Count(list));
+            if (list.Count() == 0) return -1;
+            return random.Next(list.Count());
         }
 
         public static int RandomWeightedIndex<T>(this List<T> list, System.Random random) where T : Weighted
