@@ -195,25 +195,25 @@ namespace PortraitAPI.Definition
 
         private void SetFront(SimpleLayer simpleLayer, XElement xfront)
         {
-            var pathToFront = Path.Combine("LayersByGender/", xfront.Value);
+            var pathToFront = Path.Combine(PortraitAPIManager.Constants.PathToLayersTextures, xfront.Value);
             simpleLayer.Front = xfront.Value != string.Empty ? Resources.Load<Sprite>(pathToFront) : null;
         }
 
         private void SetBack(BackFrontLayers backfrontLayer, XElement xBack)
         {
-            var pathToBack = Path.Combine("LayersByGender/", xBack.Value);
+            var pathToBack = Path.Combine(PortraitAPIManager.Constants.PathToLayersTextures, xBack.Value);
             backfrontLayer.Back = xBack.Value != string.Empty ? Resources.Load<Sprite>(pathToBack) : null;
         }
 
         private void SetFrontThinNeck(ClotheLayer clotheLayer, XElement xfront)
         {
-            var pathToFront = Path.Combine("LayersByGender/", xfront.Value);
+            var pathToFront = Path.Combine(PortraitAPIManager.Constants.PathToLayersTextures, xfront.Value);
             clotheLayer.FrontThinNeck = xfront.Value != string.Empty ? Resources.Load<Sprite>(pathToFront) : null;
         }
 
         private void SetBackThinNeck(ClotheLayer clotheLayer, XElement xBack)
         {
-            var pathToBack = Path.Combine("LayersByGender/", xBack.Value);
+            var pathToBack = Path.Combine(PortraitAPIManager.Constants.PathToLayersTextures, xBack.Value);
             clotheLayer.BackThinNeck = xBack.Value != string.Empty ? Resources.Load<Sprite>(pathToBack) : null;
         }
 

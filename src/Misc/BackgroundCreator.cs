@@ -18,7 +18,7 @@ namespace PortraitAPI.Misc
             TexturesData textureData = PortraitAPIManager.GetTexturesData();
 
             if (DefaultTexture == null)
-                DefaultTexture = Resources.Load<Texture2D>("Misc/HeroesPortrait_BG_04");
+                DefaultTexture = Resources.Load<Texture2D>(PortraitAPIManager.Constants.PathToDefaultBackgroundTexture);
 
             List<GradientData> gradientSteps = PortraitAPIDatabase.GetGradientSteps();
 
@@ -49,7 +49,7 @@ namespace PortraitAPI.Misc
         public static Texture2D WriteTexture(List<SpriteRenderer> layersUsed)
         {
             if (DefaultTexture == null)
-                DefaultTexture = Resources.Load<Texture2D>("Misc/HeroesPortrait_BG_04");
+                DefaultTexture = Resources.Load<Texture2D>(PortraitAPIManager.Constants.PathToDefaultBackgroundTexture);
 
             List<GradientData> gradientSteps = PortraitAPIDatabase.GetGradientSteps();
             if (gradientSteps.Count == 0)
