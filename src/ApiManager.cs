@@ -17,7 +17,7 @@ namespace PortraitAPI
 	public static class PortraitAPIManager
 	{
 		#region Fields
-		private static Color[,] faceUnColorized;
+		private static Color[,] faceUncolorized;
 		private static Color[,] blackAndWhite;
 		private static Texture2D backgroundUncolorized;
 		private static Sprite faceUncolorizedSprite;
@@ -132,7 +132,7 @@ namespace PortraitAPI
 			Dictionary<E_LayerType, SimpleLayer> layers = RetrieveLayersFromDatas(codeData.CodeSectionDatas);
 
 			//Textures for colorization
-			faceUnColorized = LayerManagement.CreateOneTextureFromMultipleTextures(layers, new Color(), new Color());
+			faceUncolorized = LayerManagement.CreateOneTextureFromMultipleTextures(layers, new Color(), new Color());
 			blackAndWhite = LayerManagement.CreateOneTextureFromMultipleTextures(layers, Color.white, Color.black);
 
 			//Backgroud generation
@@ -140,19 +140,19 @@ namespace PortraitAPI
 
 			//Final textures generation
 			Texture2D face = CreateEmptyTexture();
-			TexturesData t = GetTexturesData();
+			TexturesData texturesData = GetTexturesData();
 
-			for (int i = 0; i < t.Width; i++)
+			for (int i = 0; i < texturesData.Width; i++)
 			{
-				for (int j = 0; j < t.Height; j++)
+				for (int j = 0; j < texturesData.Height; j++)
 				{
-					face.SetPixel(i, j, faceUnColorized[i, j]);
+					face.SetPixel(i, j, faceUncolorized[i, j]);
 				}
 			}
 
 			face.Apply();
 
-			faceUncolorizedSprite = Sprite.Create(face, new Rect(0f, 0f, t.Width, t.Height), new Vector2(0.5f, 0f), 28f);
+			faceUncolorizedSprite = Sprite.Create(face, new Rect(0f, 0f, texturesData.Width, texturesData.Height), new Vector2(0.5f, 0f), 28f);
 			backgroundUncolorizedSprite = Sprite.Create(backgroundUncolorized, new Rect(0f, 0f, backgroundUncolorized.width, backgroundUncolorized.height), new Vector2(0.5f, 0f), 28f);
 
 			return new PortraitGenerationResult
@@ -275,7 +275,7 @@ namespace PortraitAPI
 			EncodeFooterDatas(new KeyValuePair<E_Gender, int>(gender, PortraitAPIVersion), ref codeData);
 
 			//Textures for colorization
-			faceUnColorized = LayerManagement.CreateOneTextureFromMultipleTextures(dico, new Color(), new Color());
+			faceUncolorized = LayerManagement.CreateOneTextureFromMultipleTextures(dico, new Color(), new Color());
 			blackAndWhite = LayerManagement.CreateOneTextureFromMultipleTextures(dico, Color.white, Color.black);
 	
 			//Backgroud generation
@@ -283,20 +283,20 @@ namespace PortraitAPI
 
 			//Final textures generation
 			Texture2D face = CreateEmptyTexture();
-			TexturesData t = GetTexturesData();
+			TexturesData texturesData = GetTexturesData();
 
-			for (int i = 0; i < t.Width; i++)
+			for (int i = 0; i < texturesData.Width; i++)
 			{
-				for (int j = 0; j < t.Height; j++)
+				for (int j = 0; j < texturesData.Height; j++)
 				{
-					face.SetPixel(i, j, faceUnColorized[i, j]);
+					face.SetPixel(i, j, faceUncolorized[i, j]);
 				}
 			}
 
 			face.Apply();
 
-			faceUncolorizedSprite = Sprite.Create(face, new Rect(0f, 0f, t.Width, t.Height), t.PivotPoint, t.PixelPerUnit);
-			backgroundUncolorizedSprite = Sprite.Create(background, new Rect(0f, 0f, background.width, background.height), t.PivotPoint, t.PixelPerUnit);
+			faceUncolorizedSprite = Sprite.Create(face, new Rect(0f, 0f, texturesData.Width, texturesData.Height), texturesData.PivotPoint, texturesData.PixelPerUnit);
+			backgroundUncolorizedSprite = Sprite.Create(background, new Rect(0f, 0f, background.width, background.height), texturesData.PivotPoint, texturesData.PixelPerUnit);
 
 			return new PortraitGenerationResult
 			{

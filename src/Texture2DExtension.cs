@@ -2,14 +2,14 @@ using UnityEngine;
 
 public static class Texture2DExtension
 {
-    public static Texture2D Copy(this Texture2D text)
+    public static Texture2D Copy(this Texture2D texture)
     {
-	Texture2D outp = new Texture2D(text.width, text.height, text.format, false, false);
-	outp.filterMode = text.filterMode;
-	outp.wrapMode = text.wrapMode;
-	for(var i = 0; i < text.width; i++)
-		for(var j = 0; j < text.height; j++)
-			outp.SetPixel(i, j, text.GetPixel(i, j));
-	return outp;
+	Texture2D copy = new Texture2D(texture.width, texture.height, texture.format, false, false);
+	copy.filterMode = texture.filterMode;
+	copy.wrapMode = texture.wrapMode;
+	for(var i = 0; i < texture.width; i++)
+		for(var j = 0; j < texture.height; j++)
+			copy.SetPixel(i, j, texture.GetPixel(i, j));
+	return copy;
     }
 }

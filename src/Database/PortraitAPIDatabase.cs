@@ -100,12 +100,12 @@ namespace PortraitAPI.Database
             for (int i = 0, len = layerValuesDefinitions.Count ; i < len ; i++)
 	        {
                 LayerValuesDefinition value = layerValuesDefinitions[i];
-                List<SimpleLayer> layersToByLayerType = new List<SimpleLayer>();
+                List<SimpleLayer> layersOfLayerType = new List<SimpleLayer>();
                 for (int j = 0, leng = value.Layers.Count ; j < leng ; j++)
                 {
-                    layersToByLayerType.Add(value.Layers[j]);
+                    layersOfLayerType.Add(value.Layers[j]);
                 }
-                layersByGender.Layers.Add(value.LayerType, layersToByLayerType);
+                layersByGender.Layers.Add(value.LayerType, layersOfLayerType);
             }
         }
 
@@ -124,15 +124,15 @@ namespace PortraitAPI.Database
         private void DeserializePortraitDatas()
         {
             XDocument document = XDocument.Parse(portraitDataDefinitionFile.text, LoadOptions.SetBaseUri);
-            XElement unitDatasElement = document.Element("PortraitDataDefinition");
-            portraitDataDefinition = new PortraitDataDefinition(unitDatasElement);
+            XElement portraitDataDefinitionElement = document.Element("PortraitDataDefinition");
+            portraitDataDefinition = new PortraitDataDefinition(portraitDataDefinitionElement);
         }
 
         private void DeserializeColorPalette(TextAsset textAsset, ref UnitColorDefinitions unitColorDefinitions, E_ColorTypes colorType)
         {
             XDocument document = XDocument.Parse(textAsset.text, LoadOptions.SetBaseUri);
-            XElement unitEyesColorDefinitionsElement = document.Element("Unit" + colorType.ToString() + "ColorDefinitions");
-            unitColorDefinitions = new UnitColorDefinitions(unitEyesColorDefinitionsElement, colorType);
+            XElement unitColorDefinitionsElement = document.Element("Unit" + colorType.ToString() + "ColorDefinitions");
+            unitColorDefinitions = new UnitColorDefinitions(unitColorDefinitionsElement, colorType);
         }
 
         private void DeserializeLayersDefinitions(TextAsset textAsset, ref LayersDefinitions definitions)

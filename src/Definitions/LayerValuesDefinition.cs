@@ -182,10 +182,10 @@ namespace PortraitAPI.Definition
                     }
                 }
 
-                int layersIndex = Layers.Count;
-                if (layersIndex > 0)
+                int layersCount = Layers.Count;
+                if (layersCount > 0)
                 {
-                    int layerIndex = layersIndex - 1;
+                    int layerIndex = layersCount - 1;
                     SetLayerGlobalIndex(layerIndex, Layers[layerIndex]);
                 }
 
@@ -217,11 +217,11 @@ namespace PortraitAPI.Definition
             clotheLayer.BackThinNeck = xBack.Value != string.Empty ? Resources.Load<Sprite>(pathToBack) : null;
         }
 
-        private void SetDLCId(XAttribute xDLCcIdAttribute, SimpleLayer simpleLayer)
+        private void SetDLCId(XAttribute xDLCIdAttribute, SimpleLayer simpleLayer)
         {
-            if (xDLCcIdAttribute != null && !string.IsNullOrEmpty(xDLCcIdAttribute.Value))
+            if (xDLCIdAttribute != null && !string.IsNullOrEmpty(xDLCIdAttribute.Value))
             {
-                simpleLayer.DLCId = xDLCcIdAttribute.Value;
+                simpleLayer.DLCId = xDLCIdAttribute.Value;
             }
         }
 

@@ -160,11 +160,11 @@ namespace PortraitAPI.Layers
             return textures;
         }
 
-        static List<SimpleLayer> GetLayers(Dictionary<E_LayerType, List<SimpleLayer>> Alllayers, E_Gender gender, E_LayerType layerType)
+        static List<SimpleLayer> GetLayers(Dictionary<E_LayerType, List<SimpleLayer>> allLayers, E_Gender gender, E_LayerType layerType)
         {
             var availLayers = new List<SimpleLayer>();
-            if (Alllayers.ContainsKey(layerType))
-                availLayers.AddRange(Alllayers[layerType]);
+            if (allLayers.ContainsKey(layerType))
+                availLayers.AddRange(allLayers[layerType]);
 
             return availLayers;
         }
@@ -187,15 +187,15 @@ namespace PortraitAPI.Layers
                     return null;
 
                 case E_LayerKind.FaceBack:
-                    var backFrontLayers = (BackFrontLayers)layers.Where(x => x.Key == E_LayerType.Face)
+                    var faceLayerBack = (BackFrontLayers)layers.Where(x => x.Key == E_LayerType.Face)
                         .Where(x => x.Value is BackFrontLayers).FirstOrDefault().Value;
 
-                    if (backFrontLayers == null)
+                    if (faceLayerBack == null)
                         return null;
 
-                    if (backFrontLayers.Back != null)
+                    if (faceLayerBack.Back != null)
                     {
-                        return backFrontLayers.Back.texture;
+                        return faceLayerBack.Back.texture;
                     }
                     return null;
 
@@ -245,15 +245,15 @@ namespace PortraitAPI.Layers
                     return null;
 
                 case E_LayerKind.FaceFront:
-                    var backFrontLayers2 = (BackFrontLayers)layers.Where(x => x.Key == E_LayerType.Face)
+                    var faceLayerFront = (BackFrontLayers)layers.Where(x => x.Key == E_LayerType.Face)
                         .Where(x => x.Value is BackFrontLayers).FirstOrDefault().Value;
 
-                    if (backFrontLayers2 == null)
+                    if (faceLayerFront == null)
                         return null;
 
-                    if (backFrontLayers2.Front != null)
+                    if (faceLayerFront.Front != null)
                     {
-                        return backFrontLayers2.Front.texture;
+                        return faceLayerFront.Front.texture;
                     }
                     return null;
 

@@ -21,8 +21,8 @@ namespace PortraitAPI.ScriptableObjects
 
         void AddHairPalette(string name = "")
         {
-            ColorSwapPalette colorSwapPalette1 = new ColorSwapPalette();
-            colorSwapPalette1.ColorSwaps.AddRange(new List<ColorSwap>
+            ColorSwapPalette colorSwapPalette = new ColorSwapPalette();
+            colorSwapPalette.ColorSwaps.AddRange(new List<ColorSwap>
             {
                 new ColorSwap(23, "#000"),
                 new ColorSwap(30, "#000"),
@@ -33,15 +33,15 @@ namespace PortraitAPI.ScriptableObjects
                 new ColorSwap(16, "#000"),
                 new ColorSwap(25, "#000"),
             });
-            colorSwapPalette1.Id = name;
-            ColorSwapPalettes.Add(colorSwapPalette1);
+            colorSwapPalette.Id = name;
+            ColorSwapPalettes.Add(colorSwapPalette);
 
         }
         
         void AddSkinPalette(string name = "")
         {
-            ColorSwapPalette colorSwapPalette1 = new ColorSwapPalette();
-            colorSwapPalette1.ColorSwaps.AddRange(new List<ColorSwap>
+            ColorSwapPalette colorSwapPalette = new ColorSwapPalette();
+            colorSwapPalette.ColorSwaps.AddRange(new List<ColorSwap>
             {
                 new ColorSwap(12, "#000"),
                 new ColorSwap(21, "#000"),
@@ -54,8 +54,8 @@ namespace PortraitAPI.ScriptableObjects
                 new ColorSwap(34, "#000"),
                 new ColorSwap(70, "#000"),
             });
-            colorSwapPalette1.Id = name;
-            ColorSwapPalettes.Add(colorSwapPalette1);
+            colorSwapPalette.Id = name;
+            ColorSwapPalettes.Add(colorSwapPalette);
         }
 
         #endregion
